@@ -1,0 +1,7 @@
+namespace cybevo.Checksum
+{
+ public interface IChecksumString
+ {
+  string GetChecksum(string FilePath);
+ }
+}
